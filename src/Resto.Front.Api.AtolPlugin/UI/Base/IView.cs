@@ -1,0 +1,15 @@
+namespace Plugin.App.UI.Base
+{
+    public interface IView
+    {
+        void Show();
+        bool? ShowDialog();
+        void ShowMessage(string body, string title);
+    }
+
+    enum ViewMode
+    {
+        Show,
+        ShowDialog
+    }
+}
