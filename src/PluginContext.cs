@@ -68,6 +68,23 @@ namespace Plugin
                     new CachedQueue<CheckData<SellDataV4>>(CheckDataCacheV4)
                 )
                 .InSingletonScope();
+
+            Kernel.Bind<ICache<CheckData<SellDataV5>>>()
+                .ToMethod(context =>
+                    new CacheBuilder()
+                        .SetFolderPath(Integration.GetDataStorageDirectoryPath())
+                        .SetRegionName(nameof(CheckDataCacheV5))
+                        .SetLogger(Logger)
+                        .SetCleanInterval(TimeSpan.FromDays(14))
+                        .GetCache<CheckData<SellDataV5>>()
+                )
+                .InSingletonScope();
+
+            Kernel.Bind<ICachedQueue<CheckData<SellDataV5>>>()
+                .ToMethod(context =>
+                    new CachedQueue<CheckData<SellDataV5>>(CheckDataCacheV5)
+                )
+                .InSingletonScope();
             
             Kernel.Bind<IAtolClient>()
                 .ToMethod(context =>

@@ -17,7 +17,7 @@ namespace Plugin.App.Workers
 
         public override void Elapsed()
         {
-            if (PluginContext.Config.FFDVersion == AtolRestClient.Common.Enums.FFDVersion.V1_05)
+            if (PluginContext.Config.FFDVersion == AtolRestClient.Common.Enums.FFDVersion.FFD_1_05)
             {
                 List<CheckData<SellDataV4>> list = new List<CheckData<SellDataV4>>();
                 while (PluginContext.CheckDataQueueV4.Peek() != null)

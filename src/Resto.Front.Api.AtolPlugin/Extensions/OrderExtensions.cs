@@ -79,6 +79,11 @@ namespace Plugin.App.Extensions
             }
         }
 
+        public static bool HasActivePayment( this IOrder order )
+        {
+            return order.Payments.Any( p => PluginContext.Config.ActivePaymentTypes.Contains( p.Type.Name ) );
+        }
+
         public static Resto.Front.Api.Data.Brd.IClient GetCustomer( this IOrder order )
         {
             if ( order.CustomerIds.Any() )
@@ -113,9 +118,10 @@ namespace Plugin.App.Extensions
                 var payments = order.Payments.Select( p => new Payment
                 {
                     PaymentType = IikoToAtolConverters.IikoToAtolPaymentTypeConverter( p.Type.Kind ),
+                    Sum = p.Sum,
                 } ).ToList();
 
-                if ( PluginContext.AtolClient.FFDVersion == FFDVersion.V4 )
+                if ( PluginContext.AtolClient.FFDVersion == FFDVersion.FFD_1_05 )
                 {
                     var positions = new List<Position>();
 

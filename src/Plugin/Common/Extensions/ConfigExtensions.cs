@@ -12,7 +12,8 @@ namespace Plugin.App.Extensions
                 GroupCode = pluginConfig.GroupCode,
                 Login = pluginConfig.Login,
                 Pwd = pluginConfig.Pwd,
-                AtolBaseUrl = "https://online.atol.ru"
+                AtolBaseUrl = "https://online.atol.ru",
+                FFDVersion = pluginConfig.FFDVersion
             };
         }
     }

@@ -5,6 +5,7 @@ namespace Plugin.App.UI.Base
         void Show();
         bool? ShowDialog();
         void ShowMessage(string body, string title);
+        void Close();
     }
 
     enum ViewMode

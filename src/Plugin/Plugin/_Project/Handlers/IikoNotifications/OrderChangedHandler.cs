@@ -31,6 +31,7 @@ namespace Plugin.App.Handlers.IikoNotifications
             try
             {
                 if (!PluginContext.Config.IsEnabled) return;
+                if (!arg.Entity.HasActivePayment()) return;
 
                 arg.Entity.SetWasProcessed();
                 ISellData sellData = arg.Entity.GetSellData(false);

@@ -20,6 +20,7 @@ namespace Plugin.App.Handlers.IikoNotifications
             try
             {
                 if (!PluginContext.Config.IsEnabled) return;
+                if (!arg.order.HasActivePayment()) return;
 
                 ISellData sell = arg.order.GetSellData(true);
 

@@ -1,0 +1,25 @@
+using System;
+using System.Windows.Input;
+
+namespace Plugin.App.UI.Base
+{
+    internal class RelayCommand : ICommand
+    {
+        private readonly Action<object> execute;
+
+        public RelayCommand(Action<object> execute)
+        {
+            this.execute = execute;
+        }
+
+        public event EventHandler CanExecuteChanged
+        {
+            add { }
+            remove { }
+        }
+
+        public bool CanExecute(object parameter) => true;
+
+        public void Execute(object parameter) => execute(parameter);
+    }
+}
