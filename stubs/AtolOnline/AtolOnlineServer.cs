@@ -36,7 +36,7 @@ namespace AtolOnline
 
         public string BaseUrl { get; }
 
-        /// <summary>Each receipt taken, with its operation (sell or sell_refund).</summary>
+        /// <summary>Each receipt taken, with its API version and operation, as v4/sell or v5/sell_refund.</summary>
         public List<(string Operation, JObject Receipt)> Received { get; } = new List<(string, JObject)>();
 
         private void Listen()
@@ -108,7 +108,7 @@ namespace AtolOnline
                 return Error(out status, 400, 32, failure);
 
             externalIds.Add(externalId);
-            Received.Add((path[3], sell));
+            Received.Add(($"{path[1]}/{path[3]}", sell));
             var uuid = Guid.NewGuid().ToString();
             reports[uuid] = new JObject
             {
