@@ -9,6 +9,7 @@ using Plugin;
 using Plugin.App.Extensions;
 using Plugin.App.Models;
 using Plugin.App.Workers;
+using Resto.Front.Api;
 using Xunit;
 
 namespace Plugin.Tests
@@ -66,10 +67,14 @@ namespace Plugin.Tests
                 Assert.True(externalData.WasProcessed);
                 Assert.Matches("^[0-9a-f-]{36}$", externalData.Uuid);
 
+                var customer = new Client { Emails = new[] { new Email { Value = "guest@example.com" } } };
+                harness.Front.Clients.Add(customer);
+                order.CustomerIds = new[] { customer.Id };
                 PluginContext.Config.AgentType = AgentType.Attorney;
                 PluginContext.Config.ProviderPhone = "+79990000000";
                 harness.Front.Restaurant.TaxId = "7711111111";
                 var agentSell = (SellDataV4)order.GetSellData();
+                Assert.Equal("guest@example.com", agentSell.Receipt.Client.Email);
                 Assert.Equal(AgentType.Attorney, agentSell.AgentInfo.Type);
                 Assert.All(agentSell.Receipt.Items, item =>
                 {

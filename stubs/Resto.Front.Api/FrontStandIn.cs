@@ -1,7 +1,7 @@
 // Stand-in for iikoFront itself, which can't be had here: a plain in-memory host that fills
 // Resto.Front.Api.PluginContext. It keeps orders, payment types and clients, raises the two order
-// notifications, keeps the plug-in's buttons with a way to press them, and keeps printed documents,
-// messages and popups for reading, writes its log to iikoFront.log in its data folder, and
+// notifications, keeps the plug-in's buttons with a way to press the closed-order one, and keeps printed
+// documents and messages for reading, writes its log to iikoFront.log in its data folder, and
 // AuthenticateByPin is a plain sign-in stand-in.
 using System;
 using System.Collections.Generic;
@@ -22,7 +22,7 @@ using Resto.Front.Api.UI;
 
 namespace Resto.Front.Api
 {
-    public sealed class FrontStandIn : IOperationService, INotificationService, IPluginIntegrationService, ILog, IViewManager, IPrinterRef
+    public sealed class FrontStandIn : IOperationService, INotificationService, IPluginIntegrationService, ILog, IPrinterRef
     {
         private readonly Subject<EntityChangedEventArgs<IOrder>> orderChanged = new Subject<EntityChangedEventArgs<IOrder>>();
         private readonly Subject<(IOrder, Guid, IUser)> orderStorned = new Subject<(IOrder, Guid, IUser)>();
@@ -65,8 +65,6 @@ namespace Resto.Front.Api
 
         public void PressClosedOrderButton(Order order) => ClosedOrderButtons.Values.Single()(order);
 
-        public void PressPluginsMenuButton(IViewManager viewManager) => PluginsMenuButtons.Values.Single()(viewManager ?? this);
-
         public IObservable<EntityChangedEventArgs<IOrder>> OrderChanged => orderChanged;
         public IObservable<(IOrder order, Guid storningBy, IUser user)> OrderStorned => orderStorned;
 
@@ -104,8 +102,6 @@ namespace Resto.Front.Api
 
         public void AddErrorMessage(string message, string title, TimeSpan? displayDuration = null) => Messages.Add($"{title}: {message}");
         public void AddNotificationMessage(string message, string title) => Messages.Add($"{title}: {message}");
-        public void ShowOkPopup(string title, string message) => Messages.Add($"{title}: {message}");
-        public string ShowKeyboard(string title, string initialText) => initialText;
 
         public IPrinterRef TryGetDocumentPrinter(IRestaurantSection section, bool isBillPrinter) => this;
         public void Print(IPrinterRef printer, Document document, bool throwOnError) => Printed.Add(document.Markup);
