@@ -87,6 +87,7 @@ namespace Plugin.Tests
         {
             Stop();
             Atol.Dispose();
+            Directory.Delete(Front.DataFolder, true);
         }
     }
 }
