@@ -57,9 +57,7 @@ namespace AtolOnline
                 using (var reader = new StreamReader(context.Request.InputStream))
                     body = reader.ReadToEnd();
                 int status;
-                object answer;
-                lock (reports)
-                    answer = Answer(context.Request, body, out status);
+                var answer = Answer(context.Request, body, out status);
                 var bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(answer));
                 context.Response.StatusCode = status;
                 context.Response.ContentType = "application/json";

@@ -26,6 +26,7 @@ namespace Resto.Front.Api
     {
         private readonly Subject<EntityChangedEventArgs<IOrder>> orderChanged = new Subject<EntityChangedEventArgs<IOrder>>();
         private readonly Subject<(IOrder, Guid, IUser)> orderStorned = new Subject<(IOrder, Guid, IUser)>();
+        private readonly object logLock = new object();
 
         public FrontStandIn(string version, string dataFolder)
         {
@@ -113,7 +114,7 @@ namespace Resto.Front.Api
 
         private void Write(string level, string message, Exception exception)
         {
-            lock (orderStorned)
+            lock (logLock)
                 File.AppendAllText(Path.Combine(DataFolder, "iikoFront.log"), $"{DateTime.Now:O} {level} {message} {exception}{Environment.NewLine}");
         }
 

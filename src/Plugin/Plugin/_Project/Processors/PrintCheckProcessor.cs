@@ -39,17 +39,22 @@ namespace Plugin.App.Processors
 
                 PluginContext.Operations.Print(new XElement("doc",
                     new XElement("center", "Кассовый чек"),
-                    new XElement("pair", new XAttribute("left", "Итог"), new XAttribute("right", total)),
-                    new XElement("pair", new XAttribute("left", "ФН"), new XAttribute("right", payload.FnNumber)),
-                    new XElement("pair", new XAttribute("left", "ФД"), new XAttribute("right", payload.FiscalDocumentNumber)),
-                    new XElement("pair", new XAttribute("left", "ФП"), new XAttribute("right", payload.FiscalDocumentAttribute)),
-                    new XElement("pair", new XAttribute("left", "Дата"), new XAttribute("right", payload.ReceiptDatetime.ToString("dd.MM.yyyy HH:mm"))),
+                    Pair("Итог", total),
+                    Pair("ФН", payload.FnNumber),
+                    Pair("ФД", payload.FiscalDocumentNumber),
+                    Pair("ФП", payload.FiscalDocumentAttribute),
+                    Pair("Дата", payload.ReceiptDatetime.ToString("dd.MM.yyyy HH:mm")),
                     qrCode.GetQrCode()));
             }
             catch (Exception ex)
             {
                 PluginContext.Logger.Error(ex, ex.Message);
             }
+        }
+
+        private static XElement Pair(string left, object right)
+        {
+            return new XElement("pair", new XAttribute("left", left), new XAttribute("right", right));
         }
 
         public void Dispose()
