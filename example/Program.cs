@@ -20,6 +20,7 @@ internal static class Program
             front.PaymentTypes.Add(card);
             front.Restaurant.Name = "Ресторан";
             front.Restaurant.TaxId = "7700000000";
+            front.UserPin = "1234";
 
             var configPath = Plugin.App.Helpers.ConfigPathHelper.GetPath();
             Directory.CreateDirectory(Path.GetDirectoryName(configPath));
@@ -27,6 +28,7 @@ internal static class Program
             {
                 IsEnabled = true, Login = "example-login", Pwd = "example-password", GroupCode = "example-group",
                 Inn = "7700000000", Email = "shop@example.com", Address = "example.com", ActivePaymentTypes = { card.Name },
+                IikoUserPin = front.UserPin,
             }));
 
             var plugin = new EntryPoint();
@@ -38,7 +40,7 @@ internal static class Program
                 {
                     new ProductItem
                     {
-                        Product = new Product { Name = "Кофе", Price = 150 }, Amount = 2, ResultSum = 300, TaxPercent = 20,
+                        Product = new Product { Name = "Кофе", Price = 150 }, Price = 150, Amount = 2, ResultSum = 300, TaxPercent = 20,
                         AssignedModifiers = new[] { new ModifierItem { Product = new Product { Name = "Сироп" }, Price = 30, ResultSum = 60, TaxPercent = 20 } },
                     },
                     new ServiceItem { Service = new Product { Name = "Доставка" }, Price = 100, ResultSum = 100, TaxPercent = 10 },
@@ -50,7 +52,7 @@ internal static class Program
 
             var second = new Order
             {
-                Items = new[] { new ProductItem { Product = new Product { Name = "Чай", Price = 90 }, ResultSum = 90, TaxPercent = 20 } },
+                Items = new[] { new ProductItem { Product = new Product { Name = "Чай", Price = 90 }, Price = 90, ResultSum = 90, TaxPercent = 20 } },
                 Payments = new[] { new PaymentItem { Type = card, Sum = 90 } },
             };
             front.CloseOrder(second);

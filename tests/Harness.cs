@@ -24,10 +24,10 @@ namespace Plugin.Tests
         public Harness(Action<Config> configure = null, string atolGroup = Group, string version = "7.9.0.0")
         {
             Atol = StartAtol(atolGroup);
-            Front = new FrontStandIn(version, Path.Combine(Path.GetTempPath(), "atol-plugin-tests", Guid.NewGuid().ToString("N")));
+            Front = new FrontStandIn(version, Path.Combine(Path.GetTempPath(), "atol-plugin-tests", Guid.NewGuid().ToString("N"))) { UserPin = "1111" };
             Front.PaymentTypes.Add(Card);
             Front.PaymentTypes.Add(Cash);
-            var config = new Config { IsEnabled = true, Login = Login, Pwd = Password, GroupCode = Group, Inn = "7700000000", ActivePaymentTypes = { Card.Name } };
+            var config = new Config { IsEnabled = true, Login = Login, Pwd = Password, GroupCode = Group, Inn = "7700000000", ActivePaymentTypes = { Card.Name }, IikoUserPin = Front.UserPin };
             configure?.Invoke(config);
             var path = ConfigPathHelper.GetPath();
             Directory.CreateDirectory(Path.GetDirectoryName(path));
@@ -54,14 +54,14 @@ namespace Plugin.Tests
             Atol = StartAtol(atolGroup);
         }
 
-        /// <summary>An order of a product with a modifier (360, VAT 20%) and a service (100, VAT 10%).</summary>
+        /// <summary>An order of a product priced below its menu price, with a modifier (360, VAT 20%), and a service (100, VAT 10%).</summary>
         public Order NewOrder(decimal paid = 460, PaymentType type = null) => new Order
         {
             Items = new IOrderItem[]
             {
                 new ProductItem
                 {
-                    Product = new Product { Name = "Кофе", Price = 150 }, Amount = 2, ResultSum = 300, TaxPercent = 20,
+                    Product = new Product { Name = "Кофе", Price = 170 }, Price = 150, Amount = 2, ResultSum = 300, TaxPercent = 20,
                     AssignedModifiers = new[] { new ModifierItem { Product = new Product { Name = "Сироп" }, Price = 30, ResultSum = 60, TaxPercent = 20 } },
                 },
                 new ServiceItem { Service = new Product { Name = "Доставка" }, Price = 100, ResultSum = 100, TaxPercent = 10 },

@@ -56,6 +56,8 @@ namespace Plugin.Tests
                 Assert.Equal(order.Id.ToString(), (string)sell["external_id"]);
                 var receipt = sell["receipt"];
                 Assert.Equal(new[] { "Кофе", "Сироп", "Доставка" }, receipt["items"].Select(i => (string)i["name"]));
+                Assert.Equal(new[] { 150m, 30m, 100m }, receipt["items"].Select(i => (decimal)i["price"]));
+                Assert.Equal(new[] { "commodity", "commodity", "service" }, receipt["items"].Select(i => (string)i["payment_object"]));
                 Assert.Equal(460m, (decimal)receipt["total"]);
                 Assert.Equal(460m, (decimal)receipt["payments"].Single()["sum"]);
                 Assert.Equal(1, (int)receipt["payments"].Single()["type"]);
@@ -145,6 +147,7 @@ namespace Plugin.Tests
                 var (operation, sell) = Assert.Single(harness.Atol.Received);
                 Assert.Equal("v5/sell", operation);
                 Assert.Equal(new[] { 1, 1, 4 }, sell["receipt"]["items"].Select(i => (int)i["payment_object"]));
+                Assert.Equal(150m, (decimal)sell["receipt"]["items"][0]["price"]);
 
                 var order = harness.NewOrder();
                 harness.Front.Orders.Add(order);

@@ -70,7 +70,8 @@ namespace AtolRestClient.ClientV4.Enums
     [JsonConverter(typeof(StringEnumConverter), typeof(SnakeCaseNamingStrategy))]
     public enum PaymentObject
     {
-        [EnumMember(Value = "commodity")] Product
+        [EnumMember(Value = "commodity")] Product,
+        [EnumMember(Value = "service")] Service
     }
 }
 

@@ -232,6 +232,7 @@ namespace Resto.Front.Api.Data.Orders
     public interface IOrderProductItem : IOrderItem
     {
         IProduct Product { get; }
+        decimal Price { get; }
         decimal Amount { get; }
         IEnumerable<IOrderModifierItem> AssignedModifiers { get; }
     }

@@ -2,7 +2,7 @@
 // Resto.Front.Api.PluginContext. It keeps orders, payment types and clients, raises the two order
 // notifications, keeps the plug-in's buttons with a way to press the closed-order one, and keeps printed
 // documents and messages for reading, writes its log to iikoFront.log in its data folder, and
-// AuthenticateByPin is a plain sign-in stand-in.
+// AuthenticateByPin is a plain sign-in stand-in that knows one user, by UserPin.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -41,6 +41,7 @@ namespace Resto.Front.Api
 
         public string Version { get; }
         public string DataFolder { get; }
+        public string UserPin { get; set; }
         public Restaurant Restaurant { get; } = new Restaurant();
         public List<Order> Orders { get; } = new List<Order>();
         public List<IPaymentType> PaymentTypes { get; } = new List<IPaymentType>();
@@ -88,7 +89,8 @@ namespace Resto.Front.Api
         public IClient GetClientById(Guid clientId) => Clients.Single(c => c.Id == clientId);
         public IRestaurant GetHostRestaurant() => Restaurant;
         public IEnumerable<IPaymentType> GetPaymentTypes() => PaymentTypes;
-        public ICredentials AuthenticateByPin(string pin) => new Credentials { Pin = pin };
+        public ICredentials AuthenticateByPin(string pin) =>
+            pin == UserPin ? new Credentials { Pin = pin } : throw new UnauthorizedAccessException("Unknown PIN");
         public IEditSession CreateEditSession() => new EditSession();
 
         public void SubmitChanges(ICredentials credentials, IEditSession editSession)

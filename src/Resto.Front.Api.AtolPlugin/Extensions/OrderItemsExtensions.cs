@@ -20,7 +20,7 @@ namespace Plugin.App.Extensions
             return new AtolRestClient.ClientV4.Model.Position
             {
                 Name = orderProductItem.Product.Name,
-                Price = orderProductItem.Product.Price,
+                Price = orderProductItem.Price,
                 Quantity = orderProductItem.Amount,
                 MeasurementUnit = orderProductItem.Product.MeasuringUnitName,
                 PaymentMethod = PaymentMethod.Full,
@@ -37,7 +37,7 @@ namespace Plugin.App.Extensions
                 Name = orderServiceItem.Service?.Name ?? string.Empty,
                 Price = orderServiceItem.Price,
                 PaymentMethod = PaymentMethod.Full,
-                PaymentObject = PaymentObject.Product,
+                PaymentObject = PaymentObject.Service,
                 Quantity = 1,
                 MeasurementUnit = "шт",
                 Sum = orderServiceItem.ResultSum,
@@ -81,7 +81,7 @@ namespace Plugin.App.Extensions
             return new Position
             {
                 Name = orderProductItem.Product.Name,
-                Price = orderProductItem.Product.Price,
+                Price = orderProductItem.Price,
                 Quantity = orderProductItem.Amount,
                 Measure = 0,
                 PaymentMethod = PaymentMethod.Full,

@@ -19,5 +19,6 @@ namespace Plugin.App.Models
         public FFDVersion FFDVersion { get; set; }
         public AgentType? AgentType { get; set; }
         public string ProviderPhone { get; set; }
+        public string IikoUserPin { get; set; } = Consts.IikoUserPin;
     }
 }

@@ -19,5 +19,6 @@ namespace Plugin.App.Models
         FFDVersion FFDVersion { get; set; }
         AgentType? AgentType { get; set; }
         string ProviderPhone { get; set; }
+        string IikoUserPin { get; set; }
     }
 }

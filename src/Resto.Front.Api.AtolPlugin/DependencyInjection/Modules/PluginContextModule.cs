@@ -9,7 +9,7 @@ namespace Plugin.App.DependencyInjection.Modules
         public override void Load()
         {
             this.Bind<ILog>().ToMethod( context => Resto.Front.Api.PluginContext.Log );
-            this.Bind<ICredentials>().ToMethod( context => Resto.Front.Api.PluginContext.Operations.AuthenticateByPin( Consts.IikoUserPin ) );
+            this.Bind<ICredentials>().ToMethod( context => Resto.Front.Api.PluginContext.Operations.AuthenticateByPin( PluginContext.Config.IikoUserPin ) );
             this.Bind<System.IServiceProvider>().ToMethod( context => Resto.Front.Api.PluginContext.Services );
             this.Bind<IOperationService>().ToMethod( context => Resto.Front.Api.PluginContext.Operations );
             this.Bind<INotificationService>().ToMethod( context => Resto.Front.Api.PluginContext.Notifications );
