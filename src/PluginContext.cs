@@ -97,24 +97,24 @@ namespace Plugin
         {
             Kernel.Bind<ILogger>()
                 .ToMethod(context => new LoggerConfiguration()
-                    .Enrich.WithProperty("ProjectName", "iiko-atol")
-                    .Enrich.WithProperty("SourceName", "plugin")
-                    .Enrich.WithProperty("ReleaseVersion", "0.2.0")
-                    .Enrich.WithProperty("ReleaseType", "prod")
+                    .Enrich.WithProperty("ProjectName", Consts.ProjectName)
+                    .Enrich.WithProperty("SourceName", Consts.SourceName)
+                    .Enrich.WithProperty("ReleaseVersion", Consts.ReleaseVersion)
+                    .Enrich.WithProperty("ReleaseType", Consts.ReleaseType)
                     .WriteTo
                     .Sentry((o) =>
                     {
                         o.Dsn = "<SENTRY_DSN>";
                         o.SendDefaultPii = true;
                         o.StackTraceMode = Sentry.StackTraceMode.Enhanced;
-                        o.Environment = "prod";
-                        o.Release = "0.2.0";
+                        o.Environment = Consts.ReleaseType;
+                        o.Release = Consts.ReleaseVersion;
                         o.MinimumBreadcrumbLevel = Serilog.Events.LogEventLevel.Warning;
                         o.MinimumEventLevel = Serilog.Events.LogEventLevel.Warning;
-                        o.DefaultTags.Add("ProjectName", "iiko-atol");
-                        o.DefaultTags.Add("SourceName", "plugin");
-                        o.DefaultTags.Add("ReleaseVersion", "0.2.0");
-                        o.DefaultTags.Add("ReleaseType", "prod");
+                        o.DefaultTags.Add("ProjectName", Consts.ProjectName);
+                        o.DefaultTags.Add("SourceName", Consts.SourceName);
+                        o.DefaultTags.Add("ReleaseVersion", Consts.ReleaseVersion);
+                        o.DefaultTags.Add("ReleaseType", Consts.ReleaseType);
                     })
                     .WriteTo
                     .IikoSink()

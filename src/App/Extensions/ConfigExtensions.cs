@@ -12,7 +12,7 @@ namespace Plugin.App.Extensions
                 GroupCode = pluginConfig.GroupCode,
                 Login = pluginConfig.Login,
                 Pwd = pluginConfig.Pwd,
-                AtolBaseUrl = "https://online.atol.ru",
+                AtolBaseUrl = Consts.AtolBaseUrl,
                 FFDVersion = pluginConfig.FFDVersion
             };
         }
