@@ -166,10 +166,10 @@ namespace Plugin.App.Extensions
                                 break;
 
                             default:
-                                var errorMessage1 = "Не удалось обработать позицию в заказе, чек не будет фискализирован";
-                                PluginContext.Operations.AddErrorMessage( errorMessage1, "Плагин Атол" );
-                                PluginContext.Logger.Error( "ErrorMessage {ErrorMessage}\nPosition {Position}\nConfig {Config}", errorMessage1, item.ToJson( Newtonsoft.Json.Formatting.Indented ), PluginContext.Config );
-                                throw new Exception( errorMessage1 );
+                                var errorMessage = "Не удалось обработать позицию в заказе, чек не будет фискализирован";
+                                PluginContext.Operations.AddErrorMessage( errorMessage, "Плагин Атол" );
+                                PluginContext.Logger.Error( "ErrorMessage {ErrorMessage}\nPosition {Position}\nConfig {Config}", errorMessage, item.ToJson( Newtonsoft.Json.Formatting.Indented ), PluginContext.Config );
+                                throw new Exception( errorMessage );
                         }
                     }
 
@@ -253,10 +253,10 @@ namespace Plugin.App.Extensions
                                 break;
 
                             default:
-                                var errorMessage1 = "Не удалось обработать позицию в заказе, чек не будет фискализирован";
-                                PluginContext.Operations.AddErrorMessage( errorMessage1, "Плагин Атол" );
-                                PluginContext.Logger.Error( "ErrorMessage {ErrorMessage}\nPosition {Position}\nConfig {Config}", errorMessage1, item.ToJson( Newtonsoft.Json.Formatting.Indented ), PluginContext.Config );
-                                throw new Exception( errorMessage1 );
+                                var errorMessage = "Не удалось обработать позицию в заказе, чек не будет фискализирован";
+                                PluginContext.Operations.AddErrorMessage( errorMessage, "Плагин Атол" );
+                                PluginContext.Logger.Error( "ErrorMessage {ErrorMessage}\nPosition {Position}\nConfig {Config}", errorMessage, item.ToJson( Newtonsoft.Json.Formatting.Indented ), PluginContext.Config );
+                                throw new Exception( errorMessage );
                         }
                     }
 

@@ -15,7 +15,7 @@ namespace Plugin.App.Handlers.IikoNotifications
             subscription = PluginContext.Notifications.OrderStorned.Subscribe(OrderStorningHandle);
         }
 
-        private void OrderStorningHandle((Resto.Front.Api.Data.Orders.IOrder order, Guid storingBy, Resto.Front.Api.Data.Security.IUser user) arg)
+        private void OrderStorningHandle((Resto.Front.Api.Data.Orders.IOrder order, Guid storningBy, Resto.Front.Api.Data.Security.IUser user) arg)
         {
             try
             {

@@ -9,9 +9,9 @@ namespace Plugin.App.UI.Views
     {
         private readonly IViewManager _viewManager;
         
-        public AtolConfigEditorView(IViewManager vm)
+        public AtolConfigEditorView(IViewManager viewManager)
         {
-            _viewManager = vm;
+            _viewManager = viewManager;
             InitializeComponent();
         }
 
@@ -22,7 +22,7 @@ namespace Plugin.App.UI.Views
             WindowState = WindowState.Normal;
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void CloseButton_Click(object sender, RoutedEventArgs e)
         {
             Close();
         }
@@ -49,8 +49,9 @@ namespace Plugin.App.UI.Views
         private void TextBox_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
             WindowState = WindowState.Minimized;
-            var textBoxName = ((System.Windows.Controls.TextBox)sender).Name;
-            var textBoxContent = ((System.Windows.Controls.TextBox) sender).Text;
+            var textBox = (System.Windows.Controls.TextBox) sender;
+            var textBoxName = textBox.Name;
+            var textBoxContent = textBox.Text;
             string title;
 
             switch (textBoxName)
@@ -82,7 +83,7 @@ namespace Plugin.App.UI.Views
             }
             
             var content = _viewManager.ShowKeyboard(title, textBoxContent) ?? textBoxContent;
-            ((System.Windows.Controls.TextBox) sender).Text = content;
+            textBox.Text = content;
             WindowState = WindowState.Normal;
         }
 
