@@ -88,10 +88,7 @@ namespace Plugin.App.Extensions
         {
             if ( order.CustomerIds.Any() )
             {
-                var customerId = order.CustomerIds.First();
-                var client = PluginContext.Operations.GetClientById( customerId );
-
-                return client;
+                return PluginContext.Operations.GetClientById( order.CustomerIds.First() );
             }
 
             return null;

@@ -20,9 +20,9 @@ namespace Plugin.App.Handlers.IikoNotifications
             var oldOrdersGuids = new HashSet<Guid>(PluginContext.Operations.GetOrders(false, false).Select(o => o.Id));
 
             subscription = PluginContext.Notifications.OrderChanged
-                .Where((item => !(item.Entity is IDeliveryOrder)))
+                .Where(item => !(item.Entity is IDeliveryOrder))
                 .Where(item => item.Entity.Status == OrderStatus.Closed && !item.Entity.WasProcessed())
-                .Where((item => !oldOrdersGuids.Contains(item.Entity.Id)))
+                .Where(item => !oldOrdersGuids.Contains(item.Entity.Id))
                 .Subscribe(OrderChangedHandle);
         }
 

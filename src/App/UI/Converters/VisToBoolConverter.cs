@@ -12,9 +12,8 @@ namespace Plugin.App.UI.Converters
 
         private object VisibilityToBool(object value)
         {
-            if (value is Visibility)
+            if (value is Visibility visibility)
             {
-                var visibility = (Visibility) value;
                 bool isVisible = visibility == Visibility.Visible;
                 return isVisible ^ Not;
             }
@@ -23,9 +22,8 @@ namespace Plugin.App.UI.Converters
 
         private object BoolToVisibility(object value)
         {
-            if (value is bool)
+            if (value is bool isVisible)
             {
-                var isVisible = (bool) value;
                 return isVisible ^ Not ? Visibility.Visible : Visibility.Collapsed;
             }
             return DependencyProperty.UnsetValue;
